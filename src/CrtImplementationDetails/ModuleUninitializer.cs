@@ -74,9 +74,9 @@ namespace CrtImplementationDetails
 
                 // Enumerating while holding the lock means a handler that calls AddHandler on
                 // another thread blocks that thread until all handlers have run.
-                foreach (EventHandler event1 in this)
+                foreach (EventHandler handler in this)
                 {
-                    event1.Invoke(sender, e);
+                    handler.Invoke(sender, e);
                 }
             }
             finally
