@@ -13,8 +13,7 @@ namespace Keysight.Ccl.Licensing
         {
             // The message is formatted once here, so the exit line shows exactly the same text as
             // the entry line.
-            var msg = string.Format(format, args);
-            this.msg = msg;
+            msg = string.Format(format, args);
 
             AgilentLicenseProvider.InstrumentationWrite(2, "Tracer: Entering {0}", msg);
 
